@@ -438,6 +438,19 @@ namespace PeasFishing
                 Vector3 dest = Player.m_localPlayer.transform.position + Player.m_localPlayer.transform.forward * 1.1f + Vector3.up * 0.8f;
                 try { _fish.transform.position = dest; } catch { }
                 try { _bobber.transform.position = dest; } catch { }
+                // The float lets go of the landed fish, so the idle scan does not start a new
+                // minigame on it and erase the result.
+                try
+                {
+                    var releaseMethod = _bobber.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                        .FirstOrDefault(m => m.Name == "SetCatch"
+                            && m.GetParameters().Length == 1
+                            && typeof(Fish).IsAssignableFrom(m.GetParameters()[0].ParameterType));
+                    if (releaseMethod != null) releaseMethod.Invoke(_bobber, new object[] { null });
+                }
+                catch
+                {
+                }
             }
 
             // The result text tells apart a direct pickup from the fallback move, which places the

@@ -74,6 +74,9 @@ namespace PeasFishing.Tests
                 Assert.Equal(ahead, fish.transform.position);
                 Assert.Equal(ahead, bobber.transform.position);
                 Assert.Equal(new[] { 4f, 8f, 7f, 9f }, Host.Stamina(bobber, fish));
+                host.Run(0.5f);
+                Assert.Contains(result, host.Labels);
+                Assert.DoesNotContain("PEAS FISHING", host.Labels);
             }
 
             host.Run(3f);
