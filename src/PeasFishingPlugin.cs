@@ -1110,8 +1110,9 @@ namespace PeasFishing
             }
 
             float barPixelH = barAreaH * BarSize.Value;
-            // Visual smoothing only. _barY still controls the real catch detection.
-            _barVisualY = Mathf.Lerp(_barVisualY, _barY, 1f - Mathf.Exp(-14f * Time.deltaTime));
+            // Visual smoothing only, once a frame on the repaint event, since OnGUI runs for
+            // several events a frame. _barY still controls the real catch detection.
+            if (Event.current.type == EventType.Repaint) _barVisualY = Mathf.Lerp(_barVisualY, _barY, 1f - Mathf.Exp(-14f * Time.deltaTime));
             // The smoothed value is clamped to the same range as in UpdateBar, so it cannot draw
             // past the track while it catches up.
             float visualBarY = Mathf.Clamp(_barVisualY, Mathf.Clamp(BarSize.Value * 0.5f, 0.02f, 0.48f), 1f - Mathf.Clamp(BarSize.Value * 0.5f, 0.02f, 0.48f));

@@ -38,6 +38,21 @@ namespace UnityEngine
         Bold
     }
 
+    public enum EventType
+    {
+        Layout,
+        Repaint
+    }
+
+    /// <summary>
+    /// The GUI event being handled: the host sends OnGUI once a frame, as the repaint.
+    /// </summary>
+    public class Event
+    {
+        public static Event current = new Event();
+        public EventType type = EventType.Repaint;
+    }
+
     public class Texture2D : Object
     {
         private Color[] _pixels;
