@@ -1001,11 +1001,10 @@ namespace PeasFishing
             bool showNearbyOnly = Player.m_localPlayer != null && (_nearbyFishCount > 0 || _interestedFishCount > 0);
             if (!_active && string.IsNullOrEmpty(_resultText) && !showNearbyOnly) return;
 
-            float scale = Mathf.Clamp(UIScale.Value, 0.75f, 1.5f);
-            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(scale, scale, 1f));
+            GUI.matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(uiScale, uiScale, 1f));
 
-            float gw = Screen.width / scale;
-            float gh = Screen.height / scale;
+            float gw = Screen.width / uiScale;
+            float gh = Screen.height / uiScale;
 
             // Stardew/Valheim wilderness palette.
             Color woodDark = new Color(0.105f, 0.055f, 0.020f, 0.985f);
@@ -1021,9 +1020,6 @@ namespace PeasFishing
             Color gold = new Color(1f, 0.700f, 0.190f, 1f);
             Color panelMetal = new Color(0.680f, 0.860f, 0.980f, 1f);
 
-            GUIStyle title = MakeStyle(17, TextAnchor.MiddleCenter, FontStyle.Bold, cream);
-            GUIStyle small = MakeStyle(11, TextAnchor.MiddleCenter, FontStyle.Normal, Color.white);
-            GUIStyle value = MakeStyle(13, TextAnchor.MiddleCenter, FontStyle.Normal, Color.white);
             GUIStyle label = MakeStyle(14, TextAnchor.MiddleLeft, FontStyle.Bold, cream);
 
             if (!string.IsNullOrEmpty(_resultText))
