@@ -501,11 +501,11 @@ namespace PeasFishing
 
             try
             {
-                string go = fish.gameObject.name;
-                int cloneIndex = go.IndexOf("(Clone)", StringComparison.OrdinalIgnoreCase);
-                if (cloneIndex >= 0) go = go.Substring(0, cloneIndex);
-                go = go.Replace("_", " ").Trim();
-                if (!string.IsNullOrEmpty(go)) return go;
+                string objectName = fish.gameObject.name;
+                int cloneIndex = objectName.IndexOf("(Clone)", StringComparison.OrdinalIgnoreCase);
+                if (cloneIndex >= 0) objectName = objectName.Substring(0, cloneIndex);
+                objectName = objectName.Replace("_", " ").Trim();
+                if (!string.IsNullOrEmpty(objectName)) return objectName;
             }
             catch
             {
@@ -639,10 +639,10 @@ namespace PeasFishing
                 _nearbyFishCount = fishes.Count(f => f != null && Vector3.Distance(f.transform.position, playerPos) <= radius);
                 _interestedFishCount = 0;
 
-                var depositedBaits = FindObjectsByType<FishingFloat>(FindObjectsSortMode.None).Where(f => f != null);
+                var floats = FindObjectsByType<FishingFloat>(FindObjectsSortMode.None).Where(f => f != null);
                 // The nearest float is used whoever owns it, so in multiplayer the bait count can
                 // come from another player's float.
-                var bait = depositedBaits.OrderBy(f => Vector3.Distance(f.transform.position, playerPos)).FirstOrDefault();
+                var bait = floats.OrderBy(f => Vector3.Distance(f.transform.position, playerPos)).FirstOrDefault();
 
                 if (bait != null && Vector3.Distance(bait.transform.position, playerPos) <= 80f)
                 {
@@ -1018,7 +1018,7 @@ namespace PeasFishing
             Color greenDark = new Color(0.070f, 0.280f, 0.035f, 1f);
             Color cream = new Color(0.980f, 0.890f, 0.690f, 1f);
             Color gold = new Color(1f, 0.700f, 0.190f, 1f);
-            Color panelMetal = new Color(0.680f, 0.860f, 0.980f, 1f);
+            Color fishColor = new Color(0.680f, 0.860f, 0.980f, 1f);
 
             GUIStyle label = MakeStyle(14, TextAnchor.MiddleLeft, FontStyle.Bold, cream);
 
@@ -1029,7 +1029,7 @@ namespace PeasFishing
                 Rect resultPea = new Rect(resultPanel.x + 18f, resultPanel.y + 13f, 88f, 88f);
                 DrawPeaVikingIcon(resultPea);
                 Rect resultFish = new Rect(resultPanel.x + resultPanel.width - 105f, resultPanel.y + 21f, 78f, 70f);
-                DrawFishIcon(resultFish, panelMetal);
+                DrawFishIcon(resultFish, fishColor);
                 GUI.Label(new Rect(resultPanel.x + 118f, resultPanel.y + 13f, resultPanel.width - 230f, 25f), _resultText, MakeStyle(14, TextAnchor.MiddleCenter, FontStyle.Normal, cream));
                 GUI.Label(new Rect(resultPanel.x + 112f, resultPanel.y + 36f, resultPanel.width - 220f, 42f), string.IsNullOrEmpty(_caughtName) ? "Fish" : _caughtName, MakeStyle(25, TextAnchor.MiddleCenter, FontStyle.Bold, gold));
                 Rect tag = new Rect(resultPanel.x + 144f, resultPanel.y + 82f, 162f, 24f);
@@ -1045,7 +1045,7 @@ namespace PeasFishing
                 Rect nearbyPea = new Rect(nearby.x + 10f, nearby.y + 8f, 58f, 58f);
                 DrawPeaVikingIcon(nearbyPea);
                 Rect nearbyFish = new Rect(nearby.x + 74f, nearby.y + 17f, 42f, 38f);
-                DrawFishIcon(nearbyFish, panelMetal);
+                DrawFishIcon(nearbyFish, fishColor);
                 GUI.Label(new Rect(nearby.x + 118f, nearby.y + 8f, nearby.width - 128f, 24f), "FISH NEARBY  " + _nearbyFishCount.ToString(), MakeStyle(14, TextAnchor.MiddleLeft, FontStyle.Bold, cream));
                 string bite = _interestedFishCount > 0 ? (_interestedFishCount == 1 ? "A fish is checking the bait..." : _interestedFishCount.ToString() + " fish are checking the bait...") : "Waiting for interest...";
                 GUI.Label(new Rect(nearby.x + 118f, nearby.y + 32f, nearby.width - 128f, 34f), bite, MakeStyle(12, TextAnchor.MiddleLeft, FontStyle.Normal, _interestedFishCount > 0 ? gold : Color.white));
@@ -1085,9 +1085,9 @@ namespace PeasFishing
             DrawRect(track, new Color(0.10f, 0.055f, 0.022f, 1f));
             DrawBorder(track, 2f, woodLight);
 
-            Rect ocean3D = new Rect(barX, barY, barAreaW, barAreaH);
-            DrawRect(ocean3D, water);
-            DrawBorder(ocean3D, 2f, new Color(0.360f, 0.230f, 0.100f, 1f));
+            Rect waterArea = new Rect(barX, barY, barAreaW, barAreaH);
+            DrawRect(waterArea, water);
+            DrawBorder(waterArea, 2f, new Color(0.360f, 0.230f, 0.100f, 1f));
 
             // Water bands in a night-water palette.
             for (int i = 0; i < 10; i++)
@@ -1130,7 +1130,7 @@ namespace PeasFishing
             Rect fishAura = new Rect(barX + 11f, fishDrawY - 27f, barAreaW - 22f, 54f);
             DrawEllipse(fishAura, new Color(1f, 0.660f, 0.200f, 0.14f));
             Rect fishRect = new Rect(barX + 13f, fishDrawY - 24f, barAreaW - 26f, 48f);
-            DrawFishIcon(fishRect, panelMetal);
+            DrawFishIcon(fishRect, fishColor);
 
             float progressX = barX + barAreaW + gap;
             Rect progressTrack = new Rect(progressX, barY, progressW, barAreaH);
@@ -1147,7 +1147,7 @@ namespace PeasFishing
             DrawRect(fishInfo, ocean);
             DrawBorder(fishInfo, 2f, oceanBorder);
             Rect panelFish = new Rect(fishInfo.x + 7f, fishInfo.y + 13f, 44f, 42f);
-            DrawFishIcon(panelFish, panelMetal);
+            DrawFishIcon(panelFish, fishColor);
             GUI.Label(new Rect(fishInfo.x + 57f, fishInfo.y + 7f, infoW - 64f, 22f), "FISH", label);
             GUI.Label(new Rect(fishInfo.x + 57f, fishInfo.y + 28f, infoW - 64f, 36f), "Keep it inside your green bar.", MakeStyle(12, TextAnchor.MiddleLeft, FontStyle.Normal, Color.white));
 
@@ -1179,8 +1179,8 @@ namespace PeasFishing
             if (_biteFlashTimer > 0f)
             {
                 // The alpha stays full until 0.35 s are left and then fades linearly to zero.
-                float bt = Mathf.Clamp01(_biteFlashTimer / 0.35f);
-                Color biteColor = gold; biteColor.a = bt;
+                float biteAlpha = Mathf.Clamp01(_biteFlashTimer / 0.35f);
+                Color biteColor = gold; biteColor.a = biteAlpha;
                 GUI.Label(new Rect(gw * 0.5f - 120f, gh * 0.18f, 240f, 56f), "BITE!", MakeStyle(32, TextAnchor.MiddleCenter, FontStyle.Bold, biteColor));
             }
 
