@@ -899,7 +899,7 @@ namespace PeasFishing
             DrawEllipse(new Rect(r.x + r.width * 0.10f, headY + r.height * 0.06f, r.width * 0.28f, r.height * 0.14f), peaGreen);
             DrawEllipse(new Rect(r.x + r.width * 0.62f, headY + r.height * 0.06f, r.width * 0.28f, r.height * 0.14f), peaGreen);
 
-            // Bigger, more visible arms.
+            // Arms.
             DrawEllipse(new Rect(r.x + r.width * 0.05f, r.y + r.height * 0.13f, r.width * 0.28f, r.height * 0.26f), cream);
             DrawEllipse(new Rect(r.x + r.width * 0.67f, r.y + r.height * 0.13f, r.width * 0.28f, r.height * 0.26f), cream);
             DrawEllipse(new Rect(r.x + r.width * 0.10f, r.y + r.height * 0.18f, r.width * 0.24f, r.height * 0.24f), new Color(0.20f, 0.12f, 0.06f, 1f));
@@ -1097,7 +1097,7 @@ namespace PeasFishing
                 DrawRect(new Rect(barX + 4f, y, barAreaW - 8f, barAreaH / 10f), new Color(ripple.r, ripple.g, ripple.b, alpha));
             }
 
-            // Soft bioluminescent sparks, not busy particles.
+            // Soft bioluminescent sparks.
             for (int i = 0; i < 7; i++)
             {
                 float x = barX + 12f + ((i * 17f) % (barAreaW - 24f));
@@ -1139,7 +1139,7 @@ namespace PeasFishing
             float fillH = barAreaH * _progress;
             DrawRect(new Rect(progressX + 3f, barY + barAreaH - fillH + 3f, progressW - 6f, Mathf.Max(0f, fillH - 6f)), new Color(0.63f, 0.86f, 0.98f, 1f));
 
-            // Right-side explanation cards in the same landscape spirit as Stardew.
+            // Right-side explanation cards.
             float infoX = container.xMax + 18f;
             float infoW = Mathf.Min(230f, gw - infoX - 12f);
 
